@@ -59,7 +59,7 @@ public class AircraftSounds : MonoBehaviour
 	    private float warningTime;
 	
 	    public enum WarnType {
-	        Warning = 1, PullUp, Stall,
+	        None, Warning = 1, PullUp, Stall,
 			SpecialCase, Refuel, SystemFailure, SystemRestored, SpeedCritical
 		};
 		

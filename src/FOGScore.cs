@@ -1,0 +1,6 @@
+/// <summary>
+/// A game score of the online API, as SettingsAPI's ScoresCallback hands them on.
+/// </summary>
+public class FOGScore
+{
+}
