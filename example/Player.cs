@@ -58,7 +58,13 @@ namespace Host
             return null;
         }
 
-        static string NotFound(string name) { return "No visible control " + name + "."; }
+        static string NotFound(string name)
+        {
+            foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+                if (c.gameObject.name == name)
+                    return name + " does not respond.";
+            return "No visible control " + name + ".";
+        }
 
         string Click(string name)
         {
