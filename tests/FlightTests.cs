@@ -57,8 +57,15 @@ namespace Game.Tests
             Assert.False(s.Aircraft.transform.FindChild("Gear").gameObject.activeSelf);
 
             float heading = s.Aircraft.transform.eulerAngles.y;
-            s.Do("axis Roll 1", "axis Yaw 1", "wait 3", "axis Roll 0", "axis Yaw 0");
+            Quaternion aileron = s.Aircraft.transform.FindChild("Wing L/Aileron L").localRotation;
+            s.Do("axis Roll 1", "axis Yaw 1", "wait 3");
+            Assert.True(Quaternion.Angle(aileron, s.Aircraft.transform.FindChild("Wing L/Aileron L").localRotation) > 10);
+            s.Do("axis Roll 0", "axis Yaw 0");
             Assert.True(s.Aircraft.transform.eulerAngles.y - heading > 5);
+            // The engine sound follows the thrust and the wind sound the speed.
+            AudioSource[] sounds = s.Aircraft.GetComponents<AudioSource>();
+            Assert.Equal(2f, sounds[0].pitch, 2);
+            Assert.True(sounds[1].volume > 0.2f);
         }
 
         [Fact]
@@ -77,6 +84,11 @@ namespace Game.Tests
 
             Assert.Contains("Brakes: ON", s.Do("click BrakesButton", "wait 0.1"));
             Assert.Contains("Brakes: OFF", s.Do("click BrakesButton", "wait 0.1"));
+
+            // In the air the gear button raises the gear.
+            s.Aircraft.transform.position = new Vector3(0, 300, 2000);
+            s.Aircraft.rigidbody.velocity = new Vector3(0, 0, 100);
+            Assert.Contains("GearState: UP", s.Do("wait 0.1", "click GearButton", "wait 2.5"));
         }
 
         [Fact]
