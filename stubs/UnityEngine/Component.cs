@@ -42,6 +42,20 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
 
+        bool m_Enabled = true;
+
+        /// <summary>The enabled flag of the components that have one (Behaviour, Collider).</summary>
+        internal bool EnabledFlag
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                Engine.EnabledChanged(this);
+            }
+        }
+
         /// <summary>Whether the component itself is switched on (a Behaviour's or Collider's enabled).</summary>
         internal virtual bool IsEnabledSelf { get { return true; } }
 
@@ -56,20 +70,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool m_Enabled = true;
+        public bool enabled { get { return EnabledFlag; } set { EnabledFlag = value; } }
 
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                Engine.EnabledChanged(this);
-            }
-        }
-
-        internal override bool IsEnabledSelf { get { return m_Enabled; } }
+        internal override bool IsEnabledSelf { get { return EnabledFlag; } }
     }
 
     public class YieldInstruction { }

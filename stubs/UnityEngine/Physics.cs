@@ -104,21 +104,11 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        bool m_Enabled = true;
         public bool isTrigger;
 
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                Engine.EnabledChanged(this);
-            }
-        }
+        public bool enabled { get { return EnabledFlag; } set { EnabledFlag = value; } }
 
-        internal override bool IsEnabledSelf { get { return m_Enabled; } }
+        internal override bool IsEnabledSelf { get { return EnabledFlag; } }
         internal override void EngineEnable() { Physics.s_Colliders.Add(this); }
         internal override void EngineDisable() { Physics.s_Colliders.Remove(this); }
 

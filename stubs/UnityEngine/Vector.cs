@@ -366,15 +366,7 @@ namespace UnityEngine
         // Unsigned angle in degrees between the two directions, 0..180.
         public static float Angle(Vector2 from, Vector2 to)
         {
-            double lengths = Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
-            if (lengths < 1e-15)
-            {
-                return 0f;
-            }
-            double cos = Dot(from, to) / lengths;
-            if (cos > 1.0) cos = 1.0;
-            if (cos < -1.0) cos = -1.0;
-            return (float)(Math.Acos(cos) * (180.0 / Math.PI));
+            return Vector3.Angle(from, to);
         }
 
         public override bool Equals(object other)
