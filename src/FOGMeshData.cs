@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The water's grid mesh: one vertex per height map cell, spaced by the scale, with uvs over the
-/// whole grid, normals and two triangles per cell.
+/// The water's grid mesh: one vertex per height map cell, spaced by the scale and centred on its
+/// object, with uvs over the whole grid, normals and two triangles per cell.
 /// </summary>
 public class FOGMeshData
 {
@@ -65,7 +65,7 @@ public class FOGMeshData
         {
             for (int j = 0; j < m_height; j++)
             {
-                m_vertices[Index(i, j)] = new Vector3(i * scale, heightMap[i, j], j * scale);
+                m_vertices[Index(i, j)] = new Vector3((i - (m_width - 1) * 0.5f) * scale, heightMap[i, j], (j - (m_height - 1) * 0.5f) * scale);
             }
         }
 
