@@ -13,7 +13,7 @@ public class SpriteColorChange : MonoBehaviour
 	public bool m_enabled;
 
 	private bool m_towards = true;
-	void Start () 
+	void Awake () 
 	{
 
 		m_enabled = false;
