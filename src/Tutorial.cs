@@ -14,7 +14,6 @@ public class Tutorial : MonoBehaviour
         TakeOff,
         GearUp,
         Checkpoints,
-        Turn,
         GearDown,
         Landing
     }
@@ -36,7 +35,6 @@ public class Tutorial : MonoBehaviour
         "Hold the throttle up and the aircraft lifts off past take-off speed.",
         "Raise the gear once you are airborne.",
         "Fly through the checkpoints; the arrow points at the next one.",
-        "Roll and pitch together to turn.",
         "Lower the gear before landing.",
         "Touch down on the runway, brake and stop in the marked area."
     };

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -16,24 +17,28 @@ namespace Game.Tests
         public readonly Player Player;
         public readonly string Prefs;
 
-        Session(string prefs, bool touch)
+        Session(string prefs, bool touch, bool online)
         {
             Prefs = prefs;
             Engine.Reset();
             Engine.PlayerPrefsPath = prefs;
+            Engine.InternetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            // A new run of the game: its statics start afresh.
+            Tutorial.LevelNumber = 0;
+            typeof(MoreGamersListener).GetField("instanceCreated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Scene = Scene.Build(touch);
             Player = new Player(Scene);
             Engine.Frame();
         }
 
-        /// <summary>A first run, with no saved progress.</summary>
-        public static Session Start(bool touch = false)
+        /// <summary>A first run, with no saved progress; online: the network is reachable.</summary>
+        public static Session Start(bool touch = false, bool online = false)
         {
-            return new Session(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt"), touch);
+            return new Session(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt"), touch, online);
         }
 
         /// <summary>The game started again over the same PlayerPrefs.</summary>
-        public Session Restart() { return new Session(Prefs, false); }
+        public Session Restart() { return new Session(Prefs, false, false); }
 
         /// <summary>Runs typed commands, one a line, and returns the screen after the last.</summary>
         public string Do(params string[] commands)
