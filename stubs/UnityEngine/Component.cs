@@ -157,7 +157,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         internal void Call(string name)
         {

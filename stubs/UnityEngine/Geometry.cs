@@ -84,12 +84,6 @@ namespace UnityEngine
                 Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
-        // Squared distance from point to the box; 0 inside.
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
         // Adds amount to the size along every axis (amount / 2 on each side).
         public void Expand(float amount)
         {
@@ -137,12 +131,6 @@ namespace UnityEngine
         {
             normal = inNormal.normalized;
             distance = d;
-        }
-
-        // Signed: positive on the side the normal points to.
-        public float GetDistanceToPoint(Vector3 inPt)
-        {
-            return Vector3.Dot(normal, inPt) + distance;
         }
 
         // enter is the distance along the ray to the plane. Parallel: false with enter 0.

@@ -56,12 +56,6 @@ namespace UnityEngine
                 Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-                Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target) { }
 
         public static Object Instantiate(Object original)

@@ -22,14 +22,12 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
         public static float time { get; private set; }
         public static float fixedTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float seconds)
         {
             frameCount++;
             s_UnscaledDeltaTime = seconds;
-            realtimeSinceStartup += seconds;
             s_DeltaTime = seconds * timeScale;
             time += s_DeltaTime;
         }
@@ -45,7 +43,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
-            time = fixedTime = realtimeSinceStartup = 0f;
+            time = fixedTime = 0f;
             frameCount = 0;
             timeScale = 1f;
             s_InFixedStep = false;
@@ -67,7 +65,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>(), s_Released = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
-        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Pressed.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Released.Contains(key); }
 
@@ -136,8 +133,7 @@ namespace UnityEngine
                             string[] p = line.Split('\t');
                             if (p.Length != 3) continue;
                             if (p[1] == "int") s_Values[p[0]] = int.Parse(p[2], CultureInfo.InvariantCulture);
-                            else if (p[1] == "float") s_Values[p[0]] = float.Parse(p[2], CultureInfo.InvariantCulture);
-                            else s_Values[p[0]] = Uri.UnescapeDataString(p[2]);
+                            else s_Values[p[0]] = float.Parse(p[2], CultureInfo.InvariantCulture);
                         }
                 }
                 return s_Values;
@@ -150,15 +146,11 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save()
+        static void Save()
         {
             var lines = new List<string>();
             foreach (var kv in Values)
-            {
-                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
-                string text = kv.Value is string s ? Uri.EscapeDataString(s) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-                lines.Add(kv.Key + "\t" + type + "\t" + text);
-            }
+                lines.Add(kv.Key + "\t" + (kv.Value is int ? "int" : "float") + "\t" + Convert.ToString(kv.Value, CultureInfo.InvariantCulture));
             string dir = Path.GetDirectoryName(Path.GetFullPath(FilePath));
             Directory.CreateDirectory(dir);
             File.WriteAllLines(FilePath, lines);
@@ -171,15 +163,8 @@ namespace UnityEngine
             if (Values.Remove(key)) Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
@@ -191,12 +176,6 @@ namespace UnityEngine
         {
             object v;
             return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue;
         }
     }
 
@@ -325,6 +304,5 @@ namespace UnityEngine
         }
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_Names, layerName); }
-        public static string LayerToName(int layer) { return s_Names[layer] ?? ""; }
     }
 }

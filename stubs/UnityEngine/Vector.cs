@@ -192,11 +192,6 @@ namespace UnityEngine
             return onNormal * (Dot(vector, onNormal) / sqrLength);
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            return vector - Project(vector, planeNormal);
-        }
-
         // Makes normal unit length, then makes tangent unit length and perpendicular to normal.
         public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
         {
