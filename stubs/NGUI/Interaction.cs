@@ -131,8 +131,7 @@ public class UICheckbox : MonoBehaviour
         {
             if (mChecked == value) return;
             mChecked = value;
-            if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-                eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+            NGUITools.Notify(eventReceiver, functionName, value);
         }
     }
 
@@ -157,8 +156,7 @@ public class UISlider : MonoBehaviour
             float v = Mathf.Clamp01(value);
             if (rawValue == v) return;
             rawValue = v;
-            if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-                eventReceiver.SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
+            NGUITools.Notify(eventReceiver, functionName, v);
         }
     }
 }
@@ -178,8 +176,7 @@ public class UIPopupList : MonoBehaviour
         {
             if (mSelectedItem == value) return;
             mSelectedItem = value;
-            if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-                eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+            NGUITools.Notify(eventReceiver, functionName, value);
         }
     }
 }

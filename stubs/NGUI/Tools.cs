@@ -24,6 +24,13 @@ public static class NGUITools
     public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
 
     public static void SetActive(GameObject go, bool state) { go.SetActive(state); }
+
+    /// <summary>Sends a control's new value to its receiver, when it has one.</summary>
+    internal static void Notify(GameObject receiver, string functionName, object value)
+    {
+        if (receiver != null && !string.IsNullOrEmpty(functionName))
+            receiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+    }
 }
 
 public static class NGUIMath

@@ -44,7 +44,7 @@ namespace UnityEngine
                             c.EngineUpdate();
             CallAll("LateUpdate");
             Camera.RenderAll();
-            ProcessDestroys(false);
+            ProcessDestroys();
         }
 
         /// <summary>Runs frames of 1/60 s for the given unscaled seconds.</summary>
@@ -205,11 +205,11 @@ namespace UnityEngine
             s_Destroy.Add(new KeyValuePair<Object, float>(obj, t > 0f ? Time.time + t : float.NegativeInfinity));
         }
 
-        static void ProcessDestroys(bool all)
+        static void ProcessDestroys()
         {
             while (true)
             {
-                int idx = s_Destroy.FindIndex(p => all || p.Value <= Time.time);
+                int idx = s_Destroy.FindIndex(p => p.Value <= Time.time);
                 if (idx < 0) return;
                 Object obj = s_Destroy[idx].Key;
                 s_Destroy.RemoveAt(idx);
