@@ -74,7 +74,8 @@ namespace Game.Tests
 
             Pass(s, hide);
             Assert.False(menus.ArrowCheckpoint.activeSelf || menus.MessageLabel.gameObject.activeSelf);
-            Assert.True(menus.m_fireParticle.activeSelf);
+            s.Do("wait 1");
+            Assert.True(menus.m_fireParticle.GetComponent<ParticleSystem>().particleCount > 0);   // it plays on activation
             Over(s, show);
             Assert.True(menus.m_fireParticle.activeSelf);   // it sends on exit only
             Away(s, show);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem (UnityEngine): a system that, once played, waits its start delay, emits particles at its transform at its emission rate (for its duration unless looping) and ages them until their lifetime runs out; nothing is drawn.
+// Stand-in for Unity's ParticleSystem (UnityEngine): a system that, once played (by Play, or on being enabled in an active object while playOnAwake is on), waits its start delay, emits particles at its transform at its emission rate (for its duration unless looping) and ages them until their lifetime runs out; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -17,7 +17,7 @@ namespace UnityEngine
         const int MaxParticles = 1000;   // Unity's default maxParticles
 
         float m_EmissionRate = 10f, m_Duration = 5f, m_StartDelay, m_StartLifetime = 5f;
-        bool m_Loop = true;
+        bool m_Loop = true, m_PlayOnAwake = true;
         [NonSerialized] List<Particle> m_Particles = new List<Particle>();
         [NonSerialized] bool m_Playing, m_Paused;
         [NonSerialized] float m_Time, m_ToEmit;
@@ -27,6 +27,7 @@ namespace UnityEngine
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public float startDelay { get { return m_StartDelay; } set { m_StartDelay = value; } }
         public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
+        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         /// <summary>From Play until stopped, or until a non-looping system has emitted and its particles are gone.</summary>
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
@@ -90,6 +91,11 @@ namespace UnityEngine
             int n = Math.Min(particles.Length, m_Particles.Count);
             m_Particles.CopyTo(0, particles, 0, n);
             return n;
+        }
+
+        internal override void EngineEnable()
+        {
+            if (m_PlayOnAwake) Play(false);
         }
 
         internal override void EngineUpdate()
