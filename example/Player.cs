@@ -183,6 +183,8 @@ namespace Host
                 var label = go.GetComponent<UILabel>();
                 bool shown = label != null && label.enabled && label.color.a > 0.01f;
                 string text = shown ? label.text.Replace("\n", " / ") : "";
+                if (text.Length > 0 && label.color != Color.white)   // a coloured label shows its colour
+                    text += string.Format(" (#{0:X2}{1:X2}{2:X2})", (int)(label.color.r * 255), (int)(label.color.g * 255), (int)(label.color.b * 255));
                 var box = go.GetComponent<UICheckbox>();
                 var slider = go.GetComponent<UISlider>();
                 var sprite = go.GetComponent<UISprite>();

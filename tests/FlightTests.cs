@@ -143,9 +143,10 @@ namespace Game.Tests
                 s.Do("axis Pitch -1", "wait 1", "axis Pitch 0", "wait 8"));
 
             Transform next = s.Scene.Routes.CrtTrackingPosition;
-            s.Do("click CamTrack", "wait 2.5");
+            Assert.Contains("[CamTrack] Track (#FFB200)", s.Do("click CamTrack", "wait 2.5"));
             Vector3 toNext = (next.position - s.Scene.MainCamera.transform.position).normalized;
             Assert.True(Vector3.Dot(s.Scene.MainCamera.transform.forward, toNext) > 0.9f);
+            Assert.Contains("[CamTrack] Track\n", s.Do("click CamTrack", "wait 0.5"));
         }
 
         [Fact]
