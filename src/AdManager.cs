@@ -223,11 +223,11 @@ public class AdManager : MonoBehaviour
     }
     public void IASClicked(string link)
     {
-        m_gua.sendEventHit(AdManager.EventType.InternalAd, "AdShown", "Screen: " + Application.loadedLevelName + " | Game: " + link, -1);
+        m_gua.sendEventHit(AdManager.EventType.InternalAd, "AdClicked", "Screen: " + Application.loadedLevelName + " | Game: " + link, -1);
     }
     public void IASClicked(string link, string screen)
     {
-        m_gua.sendEventHit(AdManager.EventType.InternalAd, "AdShown", "Screen: " + screen + " | Game: " + link, -1);
+        m_gua.sendEventHit(AdManager.EventType.InternalAd, "AdClicked", "Screen: " + screen + " | Game: " + link, -1);
     }
     public void InterstitialShown()
     {

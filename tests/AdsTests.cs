@@ -40,7 +40,7 @@ namespace Game.Tests
 
                 string click = s.Do("click Banner");
                 Assert.Contains("log: Application.OpenURL: http://www.arcade-hub.example/", click);
-                Assert.Contains("log: Analytics event: Internal Advertisement | AdShown | Screen: Level: 0 | Game: http://www.arcade-hub.example/", click);
+                Assert.Contains("log: Analytics event: Internal Advertisement | AdClicked | Screen: Level: 0 | Game: http://www.arcade-hub.example/", click);
 
                 string more = s.Do("click MoreGames", "click MoreMobileGames");
                 Assert.Contains("log: Application.OpenURL: https://play.google.com/store/apps/developer?id=Sample.Publisher\n" +
