@@ -183,8 +183,9 @@ namespace Host
                 var label = go.GetComponent<UILabel>();
                 bool shown = label != null && label.enabled && label.color.a > 0.01f;
                 string text = shown ? label.text.Replace("\n", " / ") : "";
-                if (text.Length > 0 && label.color != Color.white)   // a coloured label shows its colour
-                    text += string.Format(" (#{0:X2}{1:X2}{2:X2})", (int)(label.color.r * 255), (int)(label.color.g * 255), (int)(label.color.b * 255));
+                Color c = shown ? label.color : Color.white;
+                if (text.Length > 0 && new Color(c.r, c.g, c.b) != Color.white)   // a coloured label shows its colour; a fading one does not
+                    text += string.Format(" (#{0:X2}{1:X2}{2:X2})", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255));
                 var box = go.GetComponent<UICheckbox>();
                 var slider = go.GetComponent<UISlider>();
                 var sprite = go.GetComponent<UISprite>();
