@@ -34,6 +34,7 @@ public class FlareShooter : MonoBehaviour
 		print ("Current round:" + m_currentRound);
 	
 		m_active = false;	
+		StopAllCoroutines();
 	}
 
 	IEnumerator DelayStart()

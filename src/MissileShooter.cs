@@ -46,6 +46,7 @@ public class MissileShooter : MonoBehaviour
 	public void StopShooting()
 	{
 		m_active = false;	
+		StopAllCoroutines();
 	}
 
 	void Update()
@@ -83,7 +84,7 @@ public class MissileShooter : MonoBehaviour
 
 		yield return new WaitForSeconds(m_timeBetweenRounds);
 
-		// StopShooting takes effect only after the current wait ends.
+		// StopShooting ends the cycle during its wait.
 		if (m_active)
 		{
 			StartCoroutine(StartShootingCycle());

@@ -32,9 +32,10 @@ public class SpriteColorChange : MonoBehaviour
 	public void StopColorChange()
 	{
 		m_enabled = false;
-		// Restores the colour immediately. The running ChangeWay ends after its current wait.
+		// Restores the colour immediately and ends the running ChangeWay.
 		m_sprite.color = m_initialColor;
 		m_towards = true;
+		StopAllCoroutines();
 	}
 
 	IEnumerator ChangeWay()

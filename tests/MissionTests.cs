@@ -131,9 +131,16 @@ namespace Game.Tests
             Assert.True(rockets.Cast<Transform>().Select(m => m.rigidbody.velocity.x).Distinct().Count() > 1);
             Assert.InRange(Mathf.DeltaAngle(0, shooter.transform.eulerAngles.z), -30f, 30f);
 
+            // Started again within a round's wait: one cycle fires, a missile a second, into a new parent.
+            shooter.StopShooting();
+            Engine.Run(0.1f);
+            shooter.StartShooting();
+            Engine.Run(1.05f);
+            Transform again = launcher.transform.Cast<Transform>().Last(t => t.name == "RocketParent");
+            Assert.Equal(2, again.childCount);
             shooter.StopShooting();
             Engine.Run(4);
-            Assert.Equal(0, rockets.childCount);
+            Assert.Equal(0, rockets.childCount + again.childCount);
         }
 
         [Fact]

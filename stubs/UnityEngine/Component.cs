@@ -157,6 +157,7 @@ namespace UnityEngine
             return co;
         }
 
+        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         internal void Call(string name)
         {
