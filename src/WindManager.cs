@@ -16,7 +16,12 @@ public class WindManager : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		m_rigidBody = other.GetComponentInParent<Rigidbody>();
+		// One gust loop: another collider of the same body, or its re-entry, keeps the running one.
+		Rigidbody body = other.GetComponentInParent<Rigidbody>();
+		if (body == m_rigidBody)
+			return;
+		m_rigidBody = body;
+		StopAllCoroutines();
 		StartCoroutine(ApplyWind());
 	}
 

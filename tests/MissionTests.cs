@@ -213,8 +213,10 @@ namespace Game.Tests
             wind.m_maxSideWindPower = 30;
             wind.m_minimumWindTime = 1;
             wind.m_maximumWindTime = 2;
+            // A body of two colliders keeps one gust loop.
             var body = Add<Rigidbody>("Body", root);
             body.gameObject.AddComponent<BoxCollider>();
+            Obj("Wing", body.gameObject).AddComponent<BoxCollider>();
             body.useGravity = false;
             body.velocity = new Vector3(0, 0, 20);
             root.SetActive(true);
