@@ -38,12 +38,12 @@ public class AutoArea : MonoBehaviour
 		}
 	}
 
-	void OnTriggerExit()
+	void OnTriggerExit(Collider other)
 	{
-		if (m_enabled)
+		if (m_enabled && m_userInput != null && other.GetComponentInParent<AircraftUserInput>() == m_userInput)
 		{
-			// Exit acts once per enable. It hands control back with throttle zeroed and needs
-			// m_userInput to have been found on entry.
+			// Exit acts once per enable, when the aircraft whose input was found on entry leaves.
+			// It hands control back with throttle zeroed.
 			m_enabled = false;
 			m_userInput.InAutoMode = false;
 			m_userInput.ZeroThrottle = true;

@@ -242,8 +242,16 @@ namespace Game.Tests
             GameObject blur = Obj("PropellersBlur", aircraft.gameObject);
             aircraft.gameObject.AddComponent<PropellersBlur>().m_propellersBlur = new[] { blur };
             GameObject root = Root();
-            Trigger(Add<AutoArea>("AutoArea", root, aircraft.transform.position + new Vector3(0, 0, 50)).gameObject, new Vector3(100, 50, 200));
+            var area = Add<AutoArea>("AutoArea", root, aircraft.transform.position + new Vector3(0, 0, 1000));
+            Trigger(area.gameObject, new Vector3(100, 50, 200));
+            // A body without input passes through the area before the aircraft is in it.
+            var bird = Add<Rigidbody>("Bird", root, area.transform.position + new Vector3(0, 20, 90));
+            bird.gameObject.AddComponent<BoxCollider>();
+            bird.useGravity = false;
+            bird.velocity = new Vector3(0, 0, 100);
             root.SetActive(true);
+            s.Do("wait 0.5");
+            area.transform.position = aircraft.transform.position + new Vector3(0, 0, 50);
 
             s.Do("wait 5");
             Assert.True(input.InAutoMode && aircraft.Throttle == 1 && aircraft.ForwardSpeed > 5);
