@@ -222,10 +222,12 @@ namespace Host
             if (aircraft == null) return;
             Transform t = aircraft.transform;
             Vector3 e = t.eulerAngles;
+            var landing = UnityEngine.Object.FindObjectOfType<LandingArea>();
             sb.Append(string.Format(CultureInfo.InvariantCulture,
-                "View: aircraft at ({0:F0}, {1:F0}, {2:F0}), heading {3:F0}°, pitch {4:F0}°, bank {5:F0}°, {6:F0} km/h{7}\n",
+                "View: aircraft at ({0:F0}, {1:F0}, {2:F0}), heading {3:F0}°, pitch {4:F0}°, bank {5:F0}°, {6:F0} km/h{7}{8}\n",
                 t.position.x, t.position.y, t.position.z, e.y, Signed(e.x), Signed(e.z), aircraft.ForwardSpeed * 3.6f,
-                aircraft.Crashed != null ? ", wrecked" : ""));
+                aircraft.Crashed != null ? ", wrecked" : "",
+                landing != null && landing.GetComponentInChildren<MeshRenderer>().enabled ? ", landing area marked" : ""));
         }
 
         static float Signed(float angle) { return angle > 180 ? angle - 360 : angle; }

@@ -370,9 +370,9 @@ public class FlightRoutesManager : MonoBehaviour
             crtCheckpoint=FlagNoCheckpoints;    // Completed all checkpoints!
         }
     
-    	// Index 1 means the first checkpoint was just passed, which is when the landing area is
-    	// shown.
-    	if (crtCheckpoint == 1)
+    	// Index 1, or a route of one checkpoint, means the first checkpoint was just passed, which
+    	// is when the landing area is shown.
+    	if (crtCheckpoint == 1 || checkpoints.Length == 1)
     	{
     		landingArea.ShowHide(true);
     	}

@@ -150,6 +150,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARouteOfOneCheckpointMarksItsLandingAreaOnceItIsPassed()
+        {
+            var s = Session.Start();
+            for (int i = 0; i < 4; i++) PlayerPrefs.SetInt("Route" + i, i < 3 ? 3 : 0);
+            s.Do("click Play", "wait 0.1", "click Down");
+            s.StartFlight("Level3");
+            Assert.DoesNotContain("landing area marked", s.TakeOff());
+            string passed = s.Do("wait 10");
+            Assert.Contains("Message: Checkpoint Collected! / Land on the runway and stop in the marked area", passed);
+            Assert.Contains(", landing area marked\n", passed);
+        }
+
+        [Fact]
         public void LandingInTheAreaCompletesTheRouteSavesStarsAndUnlocksTheNext()
         {
             var s = Session.Start();
