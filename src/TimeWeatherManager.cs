@@ -491,10 +491,9 @@ public class TimeWeatherManager : MonoBehaviour
 		Vector3 dir = pos - transform.position;
 
 		// determine the side of the camera it occurred
-		float  sideDot = Vector3.Dot(Camera.main.transform.right, dir);
+		float  sideDot = Vector3.Dot(Camera.main.transform.right, dir.normalized);
 		int    side;
-		// dir is not normalized, so this dot product scales with distance. Almost any strike
-		// farther than 0.8 units off to one side counts as left or right.
+		// A strike more than about 53 degrees off the view's centre counts as left or right.
 		if (sideDot > 0.8f)
 			side = 1;
 		else if (sideDot < -0.8f)
@@ -517,11 +516,11 @@ public class TimeWeatherManager : MonoBehaviour
 		foreach (ThunderSound ts in ThunderSounds)
 		{
 			// The first sound is always a candidate. After that, sounds marked farther than the
-			// strike are skipped, and ties on play count go to the later entry. The result prefers
-			// the least played fitting sound.
+			// strike are skipped, a fitting sound replaces an unfitting first one, and ties on play
+			// count go to the later entry. The result prefers the least played fitting sound.
 			if (bestTs != null && dist < ts.Dist)
 				continue;
-			if (numPlaysMin < ts.NumPlays)
+			if (numPlaysMin < ts.NumPlays && bestTs.Dist <= dist)
 				continue;
 			bestTs = ts;
 			numPlaysMin = ts.NumPlays;
@@ -570,9 +569,8 @@ public class TimeWeatherManager : MonoBehaviour
 		// top vertices if they aren't rounded, or top ring if it is
 		float    uv2 = 0.5f / DomeSegmentsPerSide;
 		float    uv3 = 0.25f;
-		// This is integer division: 360 / 24 = 15 degrees. It is exact only when domeSegments
-		// divides 360.
-		Quaternion rot = Quaternion.Euler(0, 360 / domeSegments, 0);
+		// One step of the ring: 360 / 24 = 15 degrees.
+		Quaternion rot = Quaternion.Euler(0, 360.0f / domeSegments, 0);
 		
 		Vector3    center = new Vector3(0, DomeHeight, 0);
 		Vector3    vec = new Vector3(1, 0, 1); vec.Normalize();
@@ -735,7 +733,7 @@ public class TimeWeatherManager : MonoBehaviour
 		Vector3 vec = new Vector3(1, 0, 1);
 		vec.Normalize();
 		float uv2 = 0.5f / DomeSegmentsPerSide;
-		Quaternion rot = Quaternion.Euler(0, 360 / domeSegments, 0);
+		Quaternion rot = Quaternion.Euler(0, 360.0f / domeSegments, 0);
 
 		// loop thru all layers
 		int v = 0, t = 0;
