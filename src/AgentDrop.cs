@@ -149,9 +149,8 @@ public class AgentDrop : MonoBehaviour
 		}
 
 
-		// Translate defaults to local space, so the direction is applied relative to the plane's
-		// current rotation.
-		m_plane.Translate(m_planeDirection * Time.deltaTime * planeSpeed);
+		// The direction is in world space: the plane's forward with the swing added.
+		m_plane.Translate(m_planeDirection * Time.deltaTime * planeSpeed, Space.World);
 	}
 
 	void LeftRightBehvaiour()
@@ -165,7 +164,7 @@ public class AgentDrop : MonoBehaviour
 		
 		m_planeDirection = transform.forward + new Vector3(m_yForce, 0, 0);
 		
-		m_plane.Translate(m_planeDirection * Time.deltaTime * planeSpeed);
+		m_plane.Translate(m_planeDirection * Time.deltaTime * planeSpeed, Space.World);
 
 	}
 }

@@ -792,7 +792,7 @@ public class AircraftController : MonoBehaviour
         }
         else
         {
-			var idle = propIdleRPM * dt;
+			var idle = propIdleRPM * RPMtoDegPerSec * dt;
             foreach (var prop in propellers)
             {
                 var axis = prop.SpinDir == Propeller.Spin.CCW ? Vector3.forward : Vector3.back;

@@ -499,12 +499,11 @@ public class MenusManager : MonoBehaviour
         //Compute FPS
         ++frameCount;
         timePile += dt;
-        // Frames are averaged over windows of about 0.25 s. The overshoot past updateRateInv is
-        // carried into the next window rather than dropped.
+        // Frames are averaged over windows of at least updateRateInv seconds (about 0.25 s).
         if (timePile > updateRateInv)
         {
             fps = frameCount / timePile;
-            timePile -= updateRateInv;
+            timePile = 0f;
             frameCount = 0;
         }
 

@@ -21,7 +21,7 @@ public class OrbitCam_Simple : MonoBehaviour {
         Vector3 angles = transform.eulerAngles;
         // Starts from the current rotation so the camera does not jump on the first frame.
         x = angles.y;
-        y = angles.x;
+        y = Mathf.DeltaAngle(0, angles.x);
 
         // Make the rigid body not change rotation
         if (rigidbody)
