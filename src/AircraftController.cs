@@ -583,8 +583,7 @@ public class AircraftController : MonoBehaviour
         if (IsGrounded || GroundDist < 1f || !WindEnabled)
             return 0f;
 
-        var wind = Vector3.Dot(WindForce, transform.right);
-        return wind;
+        return Vector3.Dot(WindForce, transform.right);
     }
 
     void CalculateLinearForces(float wind)
@@ -592,7 +591,7 @@ public class AircraftController : MonoBehaviour
         if (Crashed == null)
         {
             // add thrust force in forward direction
-            var engineForce = EngineThrust * transform.forward * (float)(1 - 2 * reverserState);
+            var engineForce = EngineThrust * transform.forward * (1 - 2 * reverserState);
 
             // add lift force upwards
             engineForce += transform.up * (Physics.gravity.magnitude * Mathf.InverseLerp(stallSpeed, fullLiftSpeed, ForwardSpeed));
@@ -783,11 +782,11 @@ public class AircraftController : MonoBehaviour
         if (m_usePropellers)
         {
 			// Multiplying by 6 turns revolutions per minute into degrees per second (360 / 60).
-			var rpm = Mathf.Lerp(propIdleRPM, propFullRPM, Throttle) * RPMtoDegPerSec * dt;
+			var angle = Mathf.Lerp(propIdleRPM, propFullRPM, Throttle) * RPMtoDegPerSec * dt;
             foreach (var prop in propellers)
             {
                 var axis = prop.SpinDir == Propeller.Spin.CCW ? Vector3.forward : Vector3.back;
-                prop.Trans.Rotate(axis, rpm, Space.Self);
+                prop.Trans.Rotate(axis, angle, Space.Self);
             }
         }
         else

@@ -44,14 +44,14 @@ public class AxJoystick : IgnoreTimeScale
                     {
                         this.originalThumbPos = this.thumb.position;
                         Bounds bounds = NGUIMath.CalculateAbsoluteWidgetBounds(this.thumb);
-                        Vector2 vector = (Vector2) bounds.extents;
+                        Vector2 thumbExtents = bounds.extents;
                         bounds = NGUIMath.CalculateAbsoluteWidgetBounds(base.transform);
-                        this.minBounds = (Vector2) bounds.min;
-                        this.maxBounds = (Vector2) bounds.max;
+                        this.minBounds = bounds.min;
+                        this.maxBounds = bounds.max;
                         // Shrink the area by the thumb's half-size so the thumb stays fully inside
                         // it.
-                        this.minBounds += vector;
-                        this.maxBounds -= vector;
+                        this.minBounds += thumbExtents;
+                        this.maxBounds -= thumbExtents;
                         // One over the larger reach from rest to an edge. With rest x 0 and bounds
                         // -2 to 4, the factor is 1/4, so full right gives 1 and full left gives
                         // -0.5.
@@ -98,14 +98,14 @@ public class AxJoystick : IgnoreTimeScale
             if (this.intersPlane.Raycast(ray, out distanceToPoint))
             {
                  Vector3 position = this.thumb.position;
-                Vector3 vector3 = ray.GetPoint(distanceToPoint);
+                Vector3 touchPoint = ray.GetPoint(distanceToPoint);
                 if (this.xAxis)
                 {
-                    position.x = Mathf.Clamp(vector3.x, this.minBounds.x, this.maxBounds.x);
+                    position.x = Mathf.Clamp(touchPoint.x, this.minBounds.x, this.maxBounds.x);
                 }
                 if (this.yAxis)
                 {
-                    position.y = Mathf.Clamp(vector3.y, this.minBounds.y, this.maxBounds.y);
+                    position.y = Mathf.Clamp(touchPoint.y, this.minBounds.y, this.maxBounds.y);
                 }
                 this.thumb.position = position;
             }
@@ -124,18 +124,18 @@ public class AxJoystick : IgnoreTimeScale
             // becomes -0.25.
             if (this.exponentialCoef != 1f)
             {
-                float num = Mathf.Sign(messagedelta.x);
-                float num2 = Mathf.Sign(messagedelta.y);
+                float signX = Mathf.Sign(messagedelta.x);
+                float signY = Mathf.Sign(messagedelta.y);
                 if (this.exponentialCoef == 2f)
                 {
                     // Fast path for 2: x*x*sign equals Pow(|x|,2)*sign.
-                    messagedelta.x *= messagedelta.x * num;
-                    messagedelta.y *= messagedelta.y * num2;
+                    messagedelta.x *= messagedelta.x * signX;
+                    messagedelta.y *= messagedelta.y * signY;
                 }
                 else
                 {
-                    messagedelta.x = Mathf.Pow(Mathf.Abs(messagedelta.x), this.exponentialCoef) * num;
-                    messagedelta.y = Mathf.Pow(Mathf.Abs(messagedelta.y), this.exponentialCoef) * num2;
+                    messagedelta.x = Mathf.Pow(Mathf.Abs(messagedelta.x), this.exponentialCoef) * signX;
+                    messagedelta.y = Mathf.Pow(Mathf.Abs(messagedelta.y), this.exponentialCoef) * signY;
                 }
             }
             this.eventReceiver.SendMessage(this.functionName, messagedelta,SendMessageOptions.DontRequireReceiver );

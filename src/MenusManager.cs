@@ -961,11 +961,11 @@ public class MenusManager : MonoBehaviour
         // On route index 1, a refuel message is shown one second after the start.
         if (routesManager.IdxCrtRoute == 1)
         {
-            StartCoroutine(DoStuff());
+            StartCoroutine(ShowRefuelMessage());
         }});
     }
 
-    IEnumerator DoStuff()
+    IEnumerator ShowRefuelMessage()
     {
         yield return new WaitForSeconds(1f);
         OnDisplayWarningMessage(AircraftSounds.WarnType.Refuel);
@@ -1207,8 +1207,7 @@ public class MenusManager : MonoBehaviour
         {
             //Change terrain quality
             int terrQualLevel = PlayerPrefs.GetInt(TerrainQualityKey, NumTerrainQualityLevels);
-            bool bump = checkedVal;
-            LoadAndSetNewMaterials(terrQualLevel, bump);
+            LoadAndSetNewMaterials(terrQualLevel, checkedVal);
         }
         PlayerPrefs.SetInt(TerrainBumpmapKey, checkedVal ? 1 : 0);
     }

@@ -74,12 +74,12 @@ public class MissileShooter : MonoBehaviour
 		missileRotation.x -= 90;
 
 		// Spawned 10 units above the shooter, pitched -90 degrees on x relative to it.
-		GameObject flare = (GameObject)Instantiate(m_flare, transform.position + (Vector3.up * 10), Quaternion.Euler(missileRotation));
-		flare.transform.parent = m_parent.transform;
+		GameObject missile = (GameObject)Instantiate(m_flare, transform.position + (Vector3.up * 10), Quaternion.Euler(missileRotation));
+		missile.transform.parent = m_parent.transform;
 
 		Vector3 missileDirection = transform.up;
 		// The force is applied once at spawn, along the shooter's up after the random roll.
-		flare.rigidbody.AddForce(missileDirection * m_speed);
+		missile.rigidbody.AddForce(missileDirection * m_speed);
 
 
 		yield return new WaitForSeconds(m_timeBetweenRounds);

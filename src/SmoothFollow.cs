@@ -80,8 +80,8 @@ public class SmoothFollow : MonoBehaviour
                 {
                     // Aiming below the other object by trackDist * tan(20 degrees) tilts the view;
                     // at 10 units away the aim drops about 3.64 units.
-                    float GF = trackDist * Mathf.Tan(Mathf.PI / 9);
-                    dir = trackOther.position - Vector3.up * GF - trackTarget;
+                    float aimDrop = trackDist * Mathf.Tan(Mathf.PI / 9);
+                    dir = trackOther.position - Vector3.up * aimDrop - trackTarget;
 
                     dir.Normalize();
 

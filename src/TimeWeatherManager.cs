@@ -127,7 +127,7 @@ public class TimeWeatherManager : MonoBehaviour
 	ParticleSystem.Particle[] particlesLightning = new ParticleSystem.Particle[16];
 
 	// used only for Inspector utilities
-	float f1, f2, f3, f4, f5;
+	float lastFogExp, lastFogAlphaTopClose, lastFogAlphaTopFar, lastFogAlphaBottomClose, lastFogAlphaBottomFar;
 	
 	void Reset(bool skyDome, bool skyDomeFogs)
 	{
@@ -145,7 +145,7 @@ public class TimeWeatherManager : MonoBehaviour
 				// Layer i of n uses i/n, so the first layer gets the full fog width and the widest
 				// spread, and later ones shrink. With 4 layers the widths are 100%, 75%, 50% and
 				// 25% of DomeFogWidth.
-				float lerpExp = (float)i / (float)numLayers;
+				float lerpExp = (float)i / numLayers;
 				// FogExp bends how the alphas move from the close values to the far values across
 				// the layers. At 1 the step is linear; below 1 the layers reach the far alpha
 				// sooner.
@@ -155,11 +155,11 @@ public class TimeWeatherManager : MonoBehaviour
 									Mathf.Lerp(FogAlphaBottomClose, FogAlphaBottomFar, lerp));
 			}
 		
-			f1 = FogExp;
-			f2 = FogAlphaTopClose;
-			f3 = FogAlphaTopFar;
-			f4 = FogAlphaBottomClose;
-			f5 = FogAlphaBottomFar;
+			lastFogExp = FogExp;
+			lastFogAlphaTopClose = FogAlphaTopClose;
+			lastFogAlphaTopFar = FogAlphaTopFar;
+			lastFogAlphaBottomClose = FogAlphaBottomClose;
+			lastFogAlphaBottomFar = FogAlphaBottomFar;
 		}
 	}
 
@@ -414,7 +414,7 @@ public class TimeWeatherManager : MonoBehaviour
 		// used only in editor for fast checking the fog parameters
 		if (Application.isEditor)
 		{
-			if (f1 != FogExp || f2 != FogAlphaTopClose || f3 != FogAlphaTopFar || f4 != FogAlphaBottomClose || f5 != FogAlphaBottomFar)
+			if (lastFogExp != FogExp || lastFogAlphaTopClose != FogAlphaTopClose || lastFogAlphaTopFar != FogAlphaTopFar || lastFogAlphaBottomClose != FogAlphaBottomClose || lastFogAlphaBottomFar != FogAlphaBottomFar)
 				Reset(false, true);
 		}
 
@@ -740,7 +740,7 @@ public class TimeWeatherManager : MonoBehaviour
 		for (int l = 0; l < numLayers; l++)
 		{
 			// constants that define the current layer of the fog stuff
-			height = (float)l / (float)(numLayers - 1);
+			height = (float)l / (numLayers - 1);
 			Vector3 centerLayer = new Vector3(0, Mathf.Lerp(DomeFogHeight, 0, height), 0);
 			float rLayer = Mathf.Lerp(topRadius, bottomRadius, height);
 			Vector3 vecLayer = vec * rLayer;

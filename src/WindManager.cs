@@ -54,9 +54,9 @@ public class WindManager : MonoBehaviour
 		{
 			// When the body moves faster than the current power, power grows by that ratio, then
 			// is capped by m_maxSideWindPower.
-			float n = m_rigidBody.velocity.magnitude/m_sideWindPower;
-			if(n >1)
-				m_sideWindPower *= n;
+			float speedRatio = m_rigidBody.velocity.magnitude/m_sideWindPower;
+			if(speedRatio >1)
+				m_sideWindPower *= speedRatio;
 			
 			m_sideWindPower = m_sideWindPower > m_maxSideWindPower ? m_maxSideWindPower : m_sideWindPower;
 			// Eases toward the target gust each physics step, so a new gust builds up gradually
