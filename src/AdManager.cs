@@ -52,10 +52,9 @@ public class AdManager : MonoBehaviour
 		
 	void Awake ()
 	{
-        var currentSite = Application.dataPath;
-        var temp = new System.Uri(currentSite);
+        var dataPathUri = new System.Uri(Application.dataPath);
         // The host part of the data path becomes the utm_source value of the more-games link.
-        mobileWebLink = "http://www.arcade-hub.example/?utm_source=" + temp.Host + "&utm_medium=unity-game&utm_campaign=C130FlightSimTraining";
+        mobileWebLink = "http://www.arcade-hub.example/?utm_source=" + dataPathUri.Host + "&utm_medium=unity-game&utm_campaign=C130FlightSimTraining";
         // Find the web interstitial object
         m_webInter = FindObjectOfType<InterstitialWeb>();
         // An InterstitialWeb must exist in the first scene, or this call throws.
@@ -162,7 +161,7 @@ public class AdManager : MonoBehaviour
         UITexture[] textures = hookForAds.GetComponentsInChildren<UITexture>(true);
         for (int i = 0; i < textures.Length; i++)
         {
-            textures[i].mainTexture = (Texture)e.Image;
+            textures[i].mainTexture = e.Image;
             textures[i].GetComponent<AdOpener>().ParseURL(e.ClickURL);
         }
     }

@@ -35,8 +35,7 @@ public class LevelSelect : MonoBehaviour
     {
         m_buttonsOnDisplay = m_buttons.Length;
 
-        MenusManager mMAnager = FindObjectOfType<MenusManager>();
-        m_allLevelsUnlocked = mMAnager.AllLevelsUnlocked;
+        m_allLevelsUnlocked = FindObjectOfType<MenusManager>().AllLevelsUnlocked;
         // Opens the list with the last level played at the top.
         m_topButtonNumber = PlayerPrefs.GetInt("LastLevelPlayed", 0);
 
