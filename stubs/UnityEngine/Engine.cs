@@ -54,7 +54,7 @@ namespace UnityEngine
                 Frame();
         }
 
-        /// <summary>Destroys the whole scene and starts time, input and the log afresh (for tests).</summary>
+        /// <summary>Destroys the whole scene and starts time, input, lighting, volume and the log afresh (for tests).</summary>
         public static void Reset()
         {
             foreach (GameObject go in Objects())
@@ -66,6 +66,8 @@ namespace UnityEngine
             Log.Clear();
             Time.Reset();
             Input.Reset();
+            RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
+            AudioListener.volume = 1f;
             Random.InitState(12345);
         }
 
